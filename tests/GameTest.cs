@@ -72,7 +72,7 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// Puts a rocket from the pool where the test wants it, as the spawner would.
+    /// Puts a free rocket from the pool where the test wants it, as the spawner would.
     /// </summary>
     protected static GameObject SpawnRocket(Vector3 position)
     {
@@ -80,6 +80,48 @@ public abstract class GameTest : IDisposable
         rocket.transform.position = position;
         rocket.SetActive(true);
         return rocket;
+    }
+
+    /// <summary>
+    /// Moves a small rocket in flight there, leaving the pool's counts as they are.
+    /// </summary>
+    protected static GameObject MoveRocket(Vector3 position, int index = 0)
+    {
+        var rocket = Find<Main>("Main").gameManager.poolScript.listUsedSmallRocket.Where(r => r.activeSelf).ElementAt(index);
+        rocket.transform.position = position;
+        return rocket;
+    }
+
+    protected static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+    }
+
+    protected static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+    }
+
+    /// <summary>
+    /// Runs frames until the condition holds; false if it does not within the time.
+    /// </summary>
+    protected static bool Within(float seconds, Func<bool> condition)
+    {
+        for (int i = (int)Math.Round(seconds / Engine.FrameTime); i > 0; i--)
+        {
+            Engine.Step();
+            if (condition())
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    protected static GameObject[] Active(string parent)
+    {
+        var t = Find(parent).transform;
+        return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).gameObject).Where(o => o.activeInHierarchy).ToArray();
     }
 
     protected static void WriteConfig(string path, string adsJson)

@@ -3,8 +3,15 @@ namespace UnityEngine.UI
 {
     public class Image : Behaviour
     {
-        public float fillAmount = 1f;
+        float fill = 1f;
         public Sprite sprite;
+
+        // Kept within 0 to 1, as Unity's Image does.
+        public float fillAmount
+        {
+            get { return fill; }
+            set { fill = Mathf.Clamp01(value); }
+        }
     }
 
     public class Text : Behaviour
