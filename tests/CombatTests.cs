@@ -25,6 +25,12 @@ public class CombatTests : GameTest
         return item;
     }
 
+    // Keeps stray rockets from ending a long test: nothing touches the craft until a pickup.
+    static void Untouchable()
+    {
+        Player.GetComponent<BoxCollider>().enabled = false;
+    }
+
     static float Angle(Vector3 a, Vector3 b)
     {
         float cos = (a.x * b.x + a.y * b.y + a.z * b.z) / (a.magnitude * b.magnitude);
@@ -82,6 +88,7 @@ public class CombatTests : GameTest
     {
         Launch();
         Run("play");
+        Untouchable();
         float start = Time.time;
         Assert.True(Within(19f, () => Pool.meteors.transform.GetChild(0).gameObject.activeSelf));
         Assert.InRange(Time.time - start, 11f, 18.8f);
@@ -108,6 +115,7 @@ public class CombatTests : GameTest
         Launch();
         Main.gameManager.timeSpawnMeteor = 1000;
         Run("play");
+        Untouchable();
         var items = new[] { Pool.itemHealth, Pool.itemMaxEnergy, Pool.itemSpeed, Pool.itemTangHinh, Pool.itemRandom };
         float start = Time.time;
         Assert.True(Within(21.1f, () => items.Any(i => i.activeSelf)));
@@ -184,6 +192,7 @@ public class CombatTests : GameTest
     {
         Launch();
         Run("play", "wait 3.1");
+        Untouchable();
         MoveRocket(Player.transform.position - Player.transform.forward * 2.5f);
         Run("wait 0.1");
         Assert.InRange(Boat.energy, 0.05f, 0.13f);
