@@ -140,6 +140,7 @@ public static class Scenes
         var gamePlay = Child("GamePlay", canvas);
         ui.txtScore = Widget<Text>("Score", gamePlay);
         ui.imgHealth = Widget<Image>("Health", gamePlay);
+        ui.imgHealth.fillAmount = 0.2f;
         ui.imagePowerBar = Widget<Image>("PowerBar", gamePlay);
         ui.imagePowerBorder = Widget<Image>("PowerBorder", gamePlay, typeof(Animator));
         ui.animBlinkPowerBorder = ui.imagePowerBorder.GetComponent<Animator>();
