@@ -122,6 +122,9 @@ public class CombatTests : GameTest
         Assert.InRange(Time.time - start, 16.8f, 21.1f);
         var shown = items.Single(i => i.activeSelf);
         Assert.Equal(30f, Vector3.Distance(shown.transform.position, Player.transform.position), 1);
+        var turned = shown.transform.rotation;
+        Run("wait 0.2");
+        Assert.NotEqual(turned.y, shown.transform.rotation.y);
 
         Launch();
         Run("play", "wait 0.1");
@@ -150,6 +153,11 @@ public class CombatTests : GameTest
         Run("wait 5");
         Assert.True(Player.GetComponent<BoxCollider>().enabled);
         Assert.Equal("Mobile", Player.GetComponentInChildren<MeshRenderer>().material.name);
+
+        Boat.energy = 0;
+        Ahead(Pool.itemRandom, 2);
+        Run("wait 0.2");
+        Assert.Equal(1, new[] { Boat.health == 3, Boat.energy == 5, Boat.speed == 29, !Player.GetComponent<BoxCollider>().enabled }.Count(b => b));
     }
 
     [Fact]

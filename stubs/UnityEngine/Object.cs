@@ -47,11 +47,6 @@ namespace UnityEngine
             return id;
         }
 
-        public override string ToString()
-        {
-            return name;
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)(Object)Engine.Clone(original as GameObject);

@@ -30,11 +30,6 @@ namespace UnityEngine
             get { return (float)now; }
         }
 
-        public static float unscaledTime
-        {
-            get { return (float)realNow; }
-        }
-
         internal static void Advance()
         {
             delta = Engine.FrameTime * scale;
