@@ -38,18 +38,6 @@ public class AdsTests : GameTest
         get { return Find<AdsManager>("AdsManager"); }
     }
 
-    static void LoseLastLife()
-    {
-        MoveRocket(Player.transform.position);
-        Run("wait 0.1");
-    }
-
-    static void GameOver()
-    {
-        LoseLastLife();
-        Run("nothanks", "wait 0.5");
-    }
-
     [Fact]
     public void RemoteConfigHandsOutIdsAndTheAdsComeTwoSecondsLater()
     {

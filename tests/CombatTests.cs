@@ -189,8 +189,7 @@ public class CombatTests : GameTest
 
         Launch();
         Run("play", "wait 0.1");
-        MoveRocket(Player.transform.position);
-        Run("wait 0.1", "nothanks");
+        GameOver();
         Assert.False(Player.activeSelf);
         Assert.False(Main.isAlive);
     }
@@ -254,8 +253,7 @@ public class CombatTests : GameTest
         Launch();
         Run("play", "wait 0.1");
         Main.AddScore(7);
-        MoveRocket(Player.transform.position);
-        Run("wait 0.1", "nothanks");
+        GameOver();
         Assert.True(Main.gameManager.effect.transform.GetChild(5).gameObject.activeSelf);
         Assert.True(Find("GameOver").activeSelf);
         Assert.Equal("7", Find<Text>("YourScore").text);
@@ -267,8 +265,7 @@ public class CombatTests : GameTest
         Launch();
         Run("play", "wait 0.1");
         Main.AddScore(3);
-        MoveRocket(Player.transform.position);
-        Run("wait 0.1", "nothanks");
+        GameOver();
         Assert.Equal("3", Find<Text>("YourScore").text);
         Assert.Equal("BEST SCORE: 7", Find<Text>("NewBestScore").text);
     }
@@ -280,8 +277,8 @@ public class CombatTests : GameTest
         Launch();
         Run("play", "wait 0.1");
         Main.AddScore(4);
-        MoveRocket(Player.transform.position);
-        Run("wait 0.1", "nothanks", "wait 1");
+        GameOver();
+        Run("wait 0.5");
         var old = Find("Main");
         Run("replay");
         Assert.True(Logged("AdsLog: No ads loaded"));

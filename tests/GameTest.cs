@@ -92,6 +92,18 @@ public abstract class GameTest : IDisposable
         return rocket;
     }
 
+    protected static void LoseLastLife()
+    {
+        MoveRocket(Player.transform.position);
+        Run("wait 0.1");
+    }
+
+    protected static void GameOver()
+    {
+        LoseLastLife();
+        Run("nothanks", "wait 0.5");
+    }
+
     protected static T Field<T>(object target, string name)
     {
         return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);

@@ -13,8 +13,7 @@ public class ServicesTests : GameTest
     {
         Run("play", "wait 0.1");
         Find<Main>("Main").AddScore(score);
-        MoveRocket(Player.transform.position);
-        Run("wait 0.1", "nothanks", "wait 0.5");
+        GameOver();
     }
 
     [Fact]
@@ -36,8 +35,8 @@ public class ServicesTests : GameTest
         Environment.SetEnvironmentVariable("REMOTE_CONFIG", "/nonexistent/remote-config.json");
         Run("replay", "wait 0.1");
         Find<Main>("Main").AddScore(12);
-        MoveRocket(Player.transform.position);
-        Run("wait 0.1", "nothanks", "wait 0.5", "leaderboard");
+        GameOver();
+        Run("leaderboard");
         Assert.True(Logged("Reporting score 12 on leaderboard YOUR_LEADERBOARD_ID"));
         Assert.True(Logged("Reported score successfully"));
         Assert.True(Logged("leaderboard: YOUR_LEADERBOARD_ID 12"));
@@ -53,8 +52,7 @@ public class ServicesTests : GameTest
         Assert.False(Logged("popup"));
         Run("replay", "wait 0.1");
         Find<Main>("Main").AddScore(150);
-        MoveRocket(Player.transform.position);
-        Run("wait 0.1", "nothanks", "wait 0.5");
+        GameOver();
         Assert.True(Logged("popup \"Like our game?\""));
 
         File.WriteAllText(prefs, "SecondOpen=1\n");
@@ -62,8 +60,7 @@ public class ServicesTests : GameTest
         GameOverWith(101);
         Run("replay", "wait 0.1");
         Find<Main>("Main").AddScore(150);
-        MoveRocket(Player.transform.position);
-        Run("wait 0.1", "nothanks", "wait 0.5");
+        GameOver();
         Assert.False(Logged("popup"));
     }
 
