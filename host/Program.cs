@@ -119,7 +119,7 @@ public static class Game
             Engine.Write("no " + command + " button on screen");
             return;
         }
-        press(button.GetComponent<Transform>().GetComponentInParent<MainUI>());
+        press(button.transform.GetComponentInParent<MainUI>());
     }
 
     public static void Wait(float seconds)

@@ -55,8 +55,9 @@ public class ServicesTests : GameTest
         GameOver();
         Assert.True(Logged("popup \"Like our game?\""));
 
-        File.WriteAllText(prefs, "SecondOpen=1\n");
+        File.WriteAllText(prefs, string.Empty);
         Launch();
+        Assert.Equal(1, PlayerPrefs.GetInt("SecondOpen"));
         GameOverWith(101);
         Run("replay", "wait 0.1");
         Find<Main>("Main").AddScore(150);

@@ -125,6 +125,12 @@ namespace UnityEngine
             }
         }
 
+        // A new launch reads the file again.
+        internal static void Forget()
+        {
+            values = null;
+        }
+
         public static int GetInt(string key, int defaultValue = 0)
         {
             return Values.TryGetValue(key, out int value) ? value : defaultValue;
