@@ -89,9 +89,12 @@ public class AdsTests : GameTest
         Config(("adsCat", adsCat), ("fb_interID", fbId), ("admob_interID", admobId));
         Launch();
         Run("wait 2.5");
+        var old = Find("Main");
         Engine.Step(Ads.ShowInter);
         Assert.True(Logged(shown));
         Assert.Equal(1, Engine.Log.Count(l => l.Contains("shows interstitial") || l.Contains("No ads loaded")));
+        Assert.Equal(adsCat != "other", PlayerPrefsX.GetLong("time_show_ads") > 0);
+        Assert.True(Within(1f, () => !old));
     }
 
     [Fact]
