@@ -144,7 +144,7 @@ public static class Game
 
     /// <summary>
     /// What the screen shows: the active panels with their texts and fills, the craft, the active
-    /// rockets, items and meteors, and the FPS label.
+    /// rockets, items and meteors, the background colour and the FPS label.
     /// </summary>
     public static string Show()
     {
@@ -172,6 +172,8 @@ public static class Game
                 lines.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1}, {2:0.0} away", o.gameObject.tag, o.position, Vector3.Distance(o.position, player.transform.position)));
             }
         }
+        var background = main.transform.GetChild(8).GetComponent<Camera>().backgroundColor;
+        lines.Add(string.Format(CultureInfo.InvariantCulture, "background colour ({0:0.00}, {1:0.00}, {2:0.00})", background.r, background.g, background.b));
         lines.Add("fps label: " + GUI.LastLabel);
         return string.Join(Environment.NewLine, lines);
     }
