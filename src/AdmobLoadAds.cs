@@ -118,11 +118,15 @@ public class AdmobLoadAds : MonoBehaviour
 
     /// <summary>
     /// Builds a fresh InterstitialAd on every call, so the handlers attach to the new object and
-    /// the previous one is dropped.
+    /// the previous one is destroyed.
     /// </summary>
     public void AdmobRequestInterstitial()
     {
         string adInterUnitId = admob_interId;
+        if (ad_interstitial != null)
+        {
+            ad_interstitial.Destroy();
+        }
 
         ad_interstitial = new InterstitialAd(adInterUnitId);
 

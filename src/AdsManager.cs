@@ -305,22 +305,22 @@ public class AdsManager : MonoBehaviour
     private void LoadDataFromFireBase(string json)
     {
         AdsObject obj = JsonMapper.ToObject<AdsObject>(json);
+        AdsObject.AdsField ads = Application.platform == RuntimePlatform.IPhonePlayer ? obj.ios : obj.android;
 
-
-        admob_bannerID = obj.android.admob_bannerID;
-        admob_interID = obj.android.admob_interID;
-        admob_rewardID = obj.android.admob_rewardID;
-        fb_bannerID = obj.android.fb_bannerID;
-        fb_interID = obj.android.fb_interID;
-        fb_rewardID = obj.android.fb_rewardID;
-        ir_app_key = obj.android.ir_app_key;
-        enable_banner = obj.android.enable_banner;
-        enable_inter = obj.android.enable_inter;
-        enable_reward = obj.android.enable_reward;
+        admob_bannerID = ads.admob_bannerID;
+        admob_interID = ads.admob_interID;
+        admob_rewardID = ads.admob_rewardID;
+        fb_bannerID = ads.fb_bannerID;
+        fb_interID = ads.fb_interID;
+        fb_rewardID = ads.fb_rewardID;
+        ir_app_key = ads.ir_app_key;
+        enable_banner = ads.enable_banner;
+        enable_inter = ads.enable_inter;
+        enable_reward = ads.enable_reward;
         // long.Parse throws on a non-integer string, which leaves adsCat unset and the networks
         // without new ids.
-        time_show_ads = long.Parse(obj.android.time_show_ads);
-        adsCat = obj.android.adsCat;
+        time_show_ads = long.Parse(ads.time_show_ads);
+        adsCat = ads.adsCat;
         // The networks receive their ids only after all fields above are assigned.
         admobAds.LoadConfig(admob_bannerID, admob_interID, admob_rewardID);
         fbAds.LoadConfig(fb_bannerID, fb_interID, fb_rewardID);

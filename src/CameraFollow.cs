@@ -21,7 +21,7 @@ public class CameraFollow : MonoBehaviour
     {
         newPos = target.transform.position + offset;
         // smoothFollow is applied per frame, so the lag varies with frame rate; 1 snaps at once.
-        transform.position = Vector3.Slerp(transform.position, newPos, smoothFollow);
+        transform.position = Vector3.Lerp(transform.position, newPos, smoothFollow);
         transform.LookAt(target.transform);
     }
 

@@ -79,6 +79,10 @@ public class FacebookLoadAds : MonoBehaviour
 
     public void FbLoadInterstitial()
     {
+        if (fbInterstitialAd != null)
+        {
+            fbInterstitialAd.Dispose();
+        }
         // Create the interstitial unit with a placement ID (generate your own on the Facebook app settings).
 
         fbInterstitialAd = new InterstitialAd(fb_interId);

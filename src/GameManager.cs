@@ -193,12 +193,16 @@ public class GameManager : MonoBehaviour
 
         } while (!CheckDistance(item, player, 30));
 
-       
+        // An item still active from an earlier spawn keeps its rotate coroutine.
+        bool rotating = item.activeSelf;
         item.SetActive(true);
         // Activated before positioning; both happen in the same frame, so the old position is
         // never rendered.
         item.transform.position = player.transform.position + player.transform.forward * 30;
-        StartCoroutine(RotateItem(item));
+        if (!rotating)
+        {
+            StartCoroutine(RotateItem(item));
+        }
         // Self-rescheduling: 14 to 28 seconds with the default interval.
         StartCoroutine(SpawnItem(timeSpawnItem * Random.Range(1f, 2f)));
     }

@@ -9,6 +9,7 @@ public class IronSourceLoadAds : MonoBehaviour
     bool interLoading;
 
     public bool isRewadLoaded;
+    bool isRewardWatched;
 
     /// <summary>
     /// Initializes the SDK before subscribing to its events. Calling this again subscribes every
@@ -148,9 +149,17 @@ public class IronSourceLoadAds : MonoBehaviour
     void RewardedVideoAdClosedEvent()
     {
         print("Adslog: Close Reward");
-        // The ad manager is notified when the rewarded video closes, not from the rewarded event
-        // below.
-        adsManager.RewardRecieved();
+        // The ad manager is notified when the rewarded video closes: the reward is granted only
+        // if the rewarded event below came first; otherwise it is dismissed.
+        if (isRewardWatched)
+        {
+            isRewardWatched = false;
+            adsManager.RewardRecieved();
+        }
+        else
+        {
+            adsManager.DismissReward();
+        }
     }
     void RewardedVideoAvailabilityChangedEvent(bool available)
     {
@@ -167,7 +176,9 @@ public class IronSourceLoadAds : MonoBehaviour
         print("AdsLog: Iron source Play video ended");
     }
     void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
-    { }
+    {
+        isRewardWatched = true;
+    }
     void RewardedVideoAdShowFailedEvent(IronSourceError error)
     {
         print("AdsLog: Fail to show Reward " + error.getErrorCode() + " " + error.getDescription());

@@ -19,8 +19,13 @@ public class LeaderBoard : MonoBehaviour
 
     public void AuthenticateUser()
     {
-        // Authenticate is called before the Play Games platform is activated below, so on Android
-        // this request goes through the default social platform.
+        // Configures and activates Play Games as Social.Active, so the sign-in below and later
+        // calls go through it.
+        PlayGamesClientConfiguration config = new PlayGamesClientConfiguration.Builder().Build();
+        PlayGamesPlatform.InitializeInstance(config);
+        PlayGamesPlatform.DebugLogEnabled = true;
+        PlayGamesPlatform.Activate();
+
         Social.localUser.Authenticate((bool success) => {
             //includes callback from PlayGamesPlatform Activate method
             if (success)
@@ -33,12 +38,6 @@ public class LeaderBoard : MonoBehaviour
                 return;
             }
         });
-
-        // Configures and activates Play Games as Social.Active for later calls.
-        PlayGamesClientConfiguration config = new PlayGamesClientConfiguration.Builder().Build();
-        PlayGamesPlatform.InitializeInstance(config);
-        PlayGamesPlatform.DebugLogEnabled = true;
-        PlayGamesPlatform.Activate();
     }
 
     public static bool isAuthenticated()

@@ -306,6 +306,8 @@ public class MainUI : MonoBehaviour
 
     public void PressNoThankButton()
     {
+        // Stops the countdown, so it does not end the run a second time.
+        StopAllCoroutines();
         ReturnDiedPlayer();
     }
     /// <summary>

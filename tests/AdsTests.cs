@@ -52,6 +52,10 @@ public class AdsTests : GameTest
         Assert.True(Logged("AdsLog: Admob HandleRewardBasedVideoLoaded event received"));
         Assert.True(Logged("AdsLog: Admob banner Failed to load: banner ad unit id is empty"));
         Assert.True(Logged("AdsLog: IronSource banner loaded"));
+
+        Environment.SetEnvironmentVariable("RUNTIME_PLATFORM", "IPhonePlayer");
+        Launch();
+        Assert.True(Logged("AdsLog: fbInterID YOUR_FB_IOS_INTER_ID,adMobInterID YOUR_ADMOB_INTER_ID"));
     }
 
     [Fact]
@@ -219,6 +223,13 @@ public class AdsTests : GameTest
         Assert.True(Logged("Adslog: Close Reward"));
         Assert.Equal(1, Boat.health);
         Assert.True(Player.activeSelf);
+
+        Launch();
+        Run("wait 2.1", "play");
+        LoseLastLife();
+        Engine.Step(() => typeof(IronSourceLoadAds).GetMethod("RewardedVideoAdClosedEvent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Ads.GetComponent<IronSourceLoadAds>(), null));
+        Assert.True(Within(0.6f, () => !Player.activeSelf));
+        Assert.True(Find("GameOver").activeSelf);
     }
 
     [Fact]

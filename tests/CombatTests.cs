@@ -192,6 +192,7 @@ public class CombatTests : GameTest
         GameOver();
         Assert.False(Player.activeSelf);
         Assert.False(Main.isAlive);
+        Assert.False(Within(6f, () => Time.timeScale != 0.5f));
     }
 
     [Fact]
@@ -219,7 +220,8 @@ public class CombatTests : GameTest
         Assert.False(Find("DoubleTapHint") != null);
         Assert.True(Find("Ring").GetComponent<SphereCollider>().enabled);
         Assert.Equal(160, Field<int>(Main.gameManager, "rangeSpawn"));
-        Assert.True(Within(0.7f, () => !near.activeSelf));
+        // Gone, or already back from the pool at a new spawn point behind the craft.
+        Assert.True(Within(0.7f, () => !near.activeSelf || Vector3.Distance(near.transform.position, Player.transform.position) > 15));
         Assert.True(Main.score > score);
         Run("wait 1.3");
         Assert.Equal(5.4f, Find("Ring").transform.localScale.x, 1);

@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("PLAYERPREFS", prefs);
         Environment.SetEnvironmentVariable("REMOTE_CONFIG", null);
         Environment.SetEnvironmentVariable("OFFLINE", null);
+        Environment.SetEnvironmentVariable("RUNTIME_PLATFORM", null);
         Engine.Output = TextWriter.Null;
     }
 

@@ -113,6 +113,10 @@ namespace AudienceNetwork
         {
             Show("interstitial", () => InterstitialAdWillLogImpression?.Invoke(), () => InterstitialAdDidClose?.Invoke());
         }
+
+        public void Dispose()
+        {
+        }
     }
 
     public class RewardedVideoAd : Ad

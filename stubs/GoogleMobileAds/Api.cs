@@ -125,6 +125,10 @@ namespace GoogleMobileAds.Api
             Engine.Later(() => OnAdOpening?.Invoke(this, EventArgs.Empty));
             Engine.Later(() => OnAdClosed?.Invoke(this, EventArgs.Empty), Network.ShowFrames);
         }
+
+        public void Destroy()
+        {
+        }
     }
 
     public class RewardBasedVideoAd

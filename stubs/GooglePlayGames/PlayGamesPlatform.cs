@@ -1,6 +1,6 @@
-// Stand-in for Google Play Games: activating it makes its one instance Social.Active. It signs in
-// with the device's account, the platform that was active before, and keeps scores there.
-using System;
+// Stand-in for Google Play Games: activating it makes its one instance Social.Active. Its user
+// signs in on their own, apart from the platform that was active before, and its scores are kept
+// in memory like the local platform's.
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using GooglePlayGames.BasicApi;
@@ -21,17 +21,11 @@ namespace GooglePlayGames.BasicApi
 
 namespace GooglePlayGames
 {
-    public class PlayGamesPlatform : ISocialPlatform
+    public class PlayGamesPlatform : Local
     {
         static PlayGamesPlatform instance;
-        readonly ISocialPlatform account;
 
         public static bool DebugLogEnabled { get; set; }
-
-        PlayGamesPlatform(ISocialPlatform account)
-        {
-            this.account = account;
-        }
 
         internal static void Forget()
         {
@@ -43,7 +37,7 @@ namespace GooglePlayGames
         {
             if (instance == null)
             {
-                instance = new PlayGamesPlatform(Social.Active);
+                instance = new PlayGamesPlatform();
             }
         }
 
@@ -53,21 +47,6 @@ namespace GooglePlayGames
             Social.Active = instance;
             Engine.Write("Play Games is the active social platform");
             return instance;
-        }
-
-        public ILocalUser localUser
-        {
-            get { return account.localUser; }
-        }
-
-        public void ReportScore(long score, string board, Action<bool> callback)
-        {
-            account.ReportScore(score, board, callback);
-        }
-
-        public void ShowLeaderboardUI()
-        {
-            account.ShowLeaderboardUI();
         }
     }
 }

@@ -64,6 +64,11 @@ namespace UnityEngine
             return new Vector3(a.x / b.x, a.y / b.y, a.z / b.z);
         }
 
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
+        {
+            return a + (b - a) * Mathf.Clamp01(t);
+        }
+
         /// <summary>
         /// Turns a toward b through the angle between them, by t, with the length moving linearly.
         /// </summary>

@@ -66,8 +66,20 @@ namespace UnityEngine
         ReachableViaLocalAreaNetwork
     }
 
+    public enum RuntimePlatform
+    {
+        Android,
+        IPhonePlayer
+    }
+
     public static class Application
     {
+        // IPhonePlayer when the environment variable RUNTIME_PLATFORM is IPhonePlayer, else Android.
+        public static RuntimePlatform platform
+        {
+            get { return Environment.GetEnvironmentVariable("RUNTIME_PLATFORM") == "IPhonePlayer" ? RuntimePlatform.IPhonePlayer : RuntimePlatform.Android; }
+        }
+
         public static bool isEditor
         {
             get { return false; }
