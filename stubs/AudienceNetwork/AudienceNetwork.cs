@@ -24,7 +24,7 @@ namespace AudienceNetwork
         }
     }
 
-    public abstract class Ad
+    public abstract class Ad : IDisposable
     {
         protected readonly string placementId;
         protected bool loaded;
@@ -35,6 +35,10 @@ namespace AudienceNetwork
         }
 
         public void Register(GameObject gameObject)
+        {
+        }
+
+        public void Dispose()
         {
         }
 
@@ -69,7 +73,7 @@ namespace AudienceNetwork
         }
     }
 
-    public class AdView : Ad, IDisposable
+    public class AdView : Ad
     {
         public Action AdViewDidLoad;
         public Action<string> AdViewDidFailWithError;
@@ -86,10 +90,6 @@ namespace AudienceNetwork
         public void Show(AdPosition position)
         {
             Engine.Write("Audience Network: banner " + placementId + " shows at the " + position);
-        }
-
-        public void Dispose()
-        {
         }
     }
 
@@ -112,10 +112,6 @@ namespace AudienceNetwork
         public void Show()
         {
             Show("interstitial", () => InterstitialAdWillLogImpression?.Invoke(), () => InterstitialAdDidClose?.Invoke());
-        }
-
-        public void Dispose()
-        {
         }
     }
 

@@ -69,28 +69,6 @@ namespace UnityEngine
             return a + (b - a) * Mathf.Clamp01(t);
         }
 
-        /// <summary>
-        /// Turns a toward b through the angle between them, by t, with the length moving linearly.
-        /// </summary>
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float la = a.magnitude, lb = b.magnitude;
-            if (la < 1e-6f || lb < 1e-6f)
-            {
-                return a + (b - a) * t;
-            }
-            N.Vector3 na = N.Vector3.Normalize(a.ToNumerics()), nb = N.Vector3.Normalize(b.ToNumerics());
-            double angle = Math.Acos(Math.Clamp(N.Vector3.Dot(na, nb), -1f, 1f));
-            if (angle < 1e-5 || Math.PI - angle < 1e-5)
-            {
-                return a + (b - a) * t;
-            }
-            double s = Math.Sin(angle);
-            N.Vector3 dir = na * (float)(Math.Sin((1 - t) * angle) / s) + nb * (float)(Math.Sin(t * angle) / s);
-            return FromNumerics(dir * (la + (lb - la) * t));
-        }
-
         internal N.Vector3 ToNumerics()
         {
             return new N.Vector3(x, y, z);
