@@ -248,11 +248,10 @@ public class AdsManager : MonoBehaviour
         }
         else
         {
-            // 36,000,000,000 ticks of 100 ns make 3600 s, so cached values younger than an hour
-            // are reused instead of fetched.
+            // Cached values younger than an hour are reused instead of fetched.
             fetchTask = FirebaseRemoteConfig.FetchAsync(
                 System.TimeSpan.FromTicks(
-                    36000000000
+                    System.TimeSpan.TicksPerHour
                 ));
         }
         fetchTask.ContinueWith(FetchComplete);

@@ -98,7 +98,7 @@ public class BoatPlayer : MonoBehaviour
     {
         // Waits while the speed pickup is active, because that coroutine restores nomalSpeed
         // itself; lowering the base speed then would be overwritten.
-        while (speed == 29f)
+        while (speed == speedMax)
         {
             // Polls about once per frame until the boost ends.
             yield return new WaitForSeconds(Time.deltaTime);
