@@ -100,7 +100,7 @@ public class MainUI : MonoBehaviour
     {
         if (health < 6 && health >= 0)
         {
-            imgHealth.fillAmount = (float)health * 0.2f;
+            imgHealth.fillAmount = health * 0.2f;
         }
     }
 

@@ -92,7 +92,7 @@ public class Pool : MonoBehaviour
     {
         for (int i = 0; i < meteors.transform.childCount; ++i)
         {
-            meteors.transform.GetChild(i).localRotation = Quaternion.Euler(new Vector3(-90, (float)(UnityEngine.Random.Range(0, 359)), 0));
+            meteors.transform.GetChild(i).localRotation = Quaternion.Euler(new Vector3(-90, UnityEngine.Random.Range(0, 359), 0));
             meteors.transform.GetChild(i).gameObject.SetActive(true);
         }
     }
